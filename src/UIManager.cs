@@ -231,7 +231,7 @@ public class UIManager : MonoBehaviour
             if (_players[i].GetComponent<Player>())
             {
                 _rankPanel.GetChild(i).GetComponent<Image>().color = _players[i].GetComponent<Player>()._activePen.GetChild(0).GetComponent<MeshRenderer>().material.GetColor("_InnerColor");
-                _rankPanel.GetChild(i).GetChild(0).GetComponent<Text>().text = i.ToString("##") + " " + _players[i].GetComponent<Player>()._nickname + "   " + _players[i].position.z.ToString("##.0") + "m";
+                _rankPanel.GetChild(i).GetChild(0).GetComponent<Text>().text = (i + 1).ToString("##") + " " + _players[i].GetComponent<Player>()._nickname + "   " + _players[i].position.z.ToString("##.0") + "m";
                 _rankPanel.GetChild(i).GetChild(1).gameObject.SetActive(_players[i].GetComponent<Player>()._death);
                 switch (i)
                 {
@@ -262,7 +262,7 @@ public class UIManager : MonoBehaviour
             else
             {
                 _rankPanel.GetChild(i).GetComponent<Image>().color = _players[i].GetComponent<Bot>()._activePen.GetChild(0).GetComponent<MeshRenderer>().material.GetColor("_InnerColor");
-                _rankPanel.GetChild(i).GetChild(0).GetComponent<Text>().text = i.ToString("##") + " " + _players[i].GetComponent<Bot>()._nickname + "   " + _players[i].position.z.ToString("##.0") + "m";
+                _rankPanel.GetChild(i).GetChild(0).GetComponent<Text>().text = (i + 1).ToString("##") + " " + _players[i].GetComponent<Bot>()._nickname + "   " + _players[i].position.z.ToString("##.0") + "m";
                 _rankPanel.GetChild(i).GetChild(1).gameObject.SetActive(_players[i].GetComponent<Bot>()._death);
 
             }
