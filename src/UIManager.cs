@@ -111,12 +111,12 @@ public class UIManager : MonoBehaviour
         {
 
             _spawnedPanel.transform.GetChild(0).GetComponent<Text>().text = "Waiting other players . . .";
-            yield return new WaitForSeconds(0.1f);
             for (int i = 0; i <= _dot; i++)
             {
                 Debug.Log("i " + i);
                 _spawnedPanel.transform.GetChild(0).GetComponent<Text>().text += " .";
             }
+            yield return new WaitForSeconds(0.1f);
             _dot++;
             _dot %= 3;
         }
