@@ -27,7 +27,7 @@ public class LevelManager : MonoBehaviour
         for (int z = 1; z < 500; z++)
         {
             int _res = UnityEngine.Random.Range(0, 100);
-            if (_res < 90)
+            if (_res < 90 || z - _lastZ > 5)
             {
                 Instantiate(_grounds.GetChild(0), new Vector3(0, 0, 20 + (z * 4)), Quaternion.identity, transform);
                 // An obstacle appears on 25% of rows, and is forced if more than 5 rows have
