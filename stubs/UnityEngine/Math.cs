@@ -29,11 +29,6 @@ namespace UnityEngine
         {
             return a + (b - a) * Mathf.Clamp(t, 0, 1);
         }
-
-        public override string ToString()
-        {
-            return "(" + x + ", " + y + ", " + z + ")";
-        }
     }
 
     public struct Vector2
@@ -54,14 +49,13 @@ namespace UnityEngine
 
     public struct Color
     {
-        public float r, g, b, a;
+        public float r, g, b;
 
         public Color(float r, float g, float b)
         {
             this.r = r;
             this.g = g;
             this.b = b;
-            a = 1;
         }
 
         public static Color yellow => new Color(1, 0.92f, 0.016f);
