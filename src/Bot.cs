@@ -117,13 +117,12 @@ public class Bot : MonoBehaviour
 
         _speed = _speedPower < 0 ? _tempSpeed : _tempSpeed * 1.25f;
         _trailRenderer.startWidth = _growPower < 0 ? .1f : .25f;
-        // The collider is off while shielded, so obstacles cannot hit the bot, and the shield
-        // model (child 1) shows only then.
-        transform.GetComponent<BoxCollider>().enabled = _shieldPower < 0 || _death ? true : false;
-        _activePen.GetChild(1).gameObject.SetActive(!transform.GetComponent<BoxCollider>().enabled);
-        // The shield sets _obstacle to true, but the raycast below replaces that value every
-        // frame.
-        _obstacle = _shieldPower < 0 ? false : true;
+        // The collider is off while shielded, so obstacles cannot hit the bot, and after death;
+        // the shield model (child 1) shows only while shielded.
+        transform.GetComponent<BoxCollider>().enabled = _shieldPower < 0 && !_death ? true : false;
+        _activePen.GetChild(1).gameObject.SetActive(!transform.GetComponent<BoxCollider>().enabled && !_death);
+        // Only an obstacle hit by the raycast below sets _obstacle.
+        _obstacle = false;
 
         RaycastHit hit;
         // The short 0.5 probe, cast from 0.25 up, decides whether the bot is pressed against

@@ -68,7 +68,7 @@ public class Player : MonoBehaviour
             _trailRenderer.startWidth = _growPower < 0 ? .1f : .25f;
             transform.GetComponent<BoxCollider>().enabled = _shieldPower < 0 || _death ? true : false;
             _activePen.GetChild(1).gameObject.SetActive(!transform.GetComponent<BoxCollider>().enabled);
-            _obstacle = _shieldPower < 0 ? false : true;
+            _obstacle = false;
 
             RaycastHit hit;
             if (Physics.Raycast(transform.position + new Vector3(0f, .25f, 0f), transform.TransformDirection(Vector3.forward), out hit, .5f))

@@ -33,6 +33,8 @@ public class Powers : MonoBehaviour
         // required.
         transform.GetChild(0).gameObject.SetActive(false);
         transform.GetChild(1).gameObject.SetActive(false);
+        // Its trigger goes off too, so no one else collects it in that time.
+        GetComponent<Collider>().enabled = false;
         // Invoke looks up the method by name, so renaming Destroy() silently stops the removal.
         Invoke("Destroy", 0.5f);
     }
