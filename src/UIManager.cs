@@ -125,8 +125,7 @@ public class UIManager : MonoBehaviour
     public string GetNickname()
     {
         // The integer Random.Range excludes its maximum, giving 0 to 998.
-        string _nickname = "player_" + Random.Range(0, 999);
-        return _nickname;
+        return "player_" + Random.Range(0, 999);
     }
 
     public void CountDown(int secs)
@@ -279,11 +278,10 @@ public class UIManager : MonoBehaviour
     IEnumerator LevelSlide(int _diamond)
     {
         yield return new WaitForSeconds(2);
-        int _dia = _diamond;
 
-        while (_dia > 0)
+        while (_diamond > 0)
         {
-            Debug.Log("diamond " + _dia);
+            Debug.Log("diamond " + _diamond);
             yield return new WaitForSeconds(0.1f);
             if (_levelSlider.GetComponent<Slider>().value == _levelSlider.GetComponent<Slider>().maxValue)
             {
@@ -296,8 +294,8 @@ public class UIManager : MonoBehaviour
             {
                 _levelSlider.GetComponent<Slider>().value += 1;
             }
-            _dia -= 1;
-            if (_dia <= 0)
+            _diamond -= 1;
+            if (_diamond <= 0)
             {
                 break;
             }
