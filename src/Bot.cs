@@ -119,7 +119,7 @@ public class Bot : MonoBehaviour
         _trailRenderer.startWidth = _growPower < 0 ? .1f : .25f;
         // The collider is off while shielded, so obstacles cannot hit the bot, and after death;
         // the shield model (child 1) shows only while shielded.
-        transform.GetComponent<BoxCollider>().enabled = _shieldPower < 0 && !_death ? true : false;
+        transform.GetComponent<BoxCollider>().enabled = _shieldPower < 0 && !_death;
         _activePen.GetChild(1).gameObject.SetActive(!transform.GetComponent<BoxCollider>().enabled && !_death);
         // Only an obstacle hit by the raycast below sets _obstacle.
         _obstacle = false;

@@ -66,7 +66,7 @@ public class Player : MonoBehaviour
 
             _speed = _speedPower < 0 ? _tempSpeed : _tempSpeed * 1.25f;
             _trailRenderer.startWidth = _growPower < 0 ? .1f : .25f;
-            transform.GetComponent<BoxCollider>().enabled = _shieldPower < 0 || _death ? true : false;
+            transform.GetComponent<BoxCollider>().enabled = _shieldPower < 0 || _death;
             _activePen.GetChild(1).gameObject.SetActive(!transform.GetComponent<BoxCollider>().enabled);
             _obstacle = false;
 
