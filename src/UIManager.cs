@@ -164,14 +164,14 @@ public class UIManager : MonoBehaviour
                 {
                     _eliminatedPanel.GetChild(0).GetComponent<Image>().color = players[players.Length - 1].GetComponent<Player>()._activePen.GetChild(0).GetComponent<MeshRenderer>().material.GetColor("_InnerColor");
                     _eliminatedPanel.GetChild(1).GetComponent<Text>().text = players[players.Length - 1].GetComponent<Player>()._nickname + " will be eliminated in ";
-                    _eliminatedPanel.GetChild(2).GetComponent<Text>().text = ((15 - (_gameTime % 15))).ToString() + "secs";
+                    _eliminatedPanel.GetChild(2).GetComponent<Text>().text = (15 - _gameTime % 15).ToString() + "secs";
                 }
                 else
                 {
 
                     _eliminatedPanel.GetChild(0).GetComponent<Image>().color = players[players.Length - 1].GetComponent<Bot>()._activePen.GetChild(0).GetComponent<MeshRenderer>().material.GetColor("_InnerColor");
                     _eliminatedPanel.GetChild(1).GetComponent<Text>().text = players[players.Length - 1].GetComponent<Bot>()._nickname + " will be eliminated in ";
-                    _eliminatedPanel.GetChild(2).GetComponent<Text>().text = ((15 - (_gameTime % 15))).ToString() + "secs";
+                    _eliminatedPanel.GetChild(2).GetComponent<Text>().text = (15 - _gameTime % 15).ToString() + "secs";
                 }
             }
         }
