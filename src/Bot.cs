@@ -20,7 +20,7 @@ public class Bot : MonoBehaviour
     private float _xTarget;
     private bool _obstacle;
     public bool _death = false;
-    private float _tempSpeed;
+    private float _baseSpeed;
 
     float _shieldPower = 0;
     float _speedPower = 0f;
@@ -55,7 +55,7 @@ public class Bot : MonoBehaviour
         transform.GetComponent<ConfigurableJoint>().connectedBody = _pens.GetComponent<Rigidbody>();
 
         // Base speed, kept so the speed boost can scale from it and fall back to it.
-        _tempSpeed = _speed;
+        _baseSpeed = _speed;
 
         _forward = GetComponentInParent<BotManager>().GetForward();
         _escape = GetComponentInParent<BotManager>().GetEscape();
@@ -115,7 +115,7 @@ public class Bot : MonoBehaviour
         _speedPower -= Time.deltaTime;
         _growPower -= Time.deltaTime;
 
-        _speed = _speedPower < 0 ? _tempSpeed : _tempSpeed * 1.25f;
+        _speed = _speedPower < 0 ? _baseSpeed : _baseSpeed * 1.25f;
         _trailRenderer.startWidth = _growPower < 0 ? .1f : .25f;
         // The collider is off while shielded, so obstacles cannot hit the bot, and after death;
         // the shield model (child 1) shows only while shielded.

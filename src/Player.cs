@@ -21,7 +21,7 @@ public class Player : MonoBehaviour
     private float _xTemp;
     private bool _obstacle;
     public bool _death = false;
-    private float _tempSpeed;
+    private float _baseSpeed;
 
     float _shieldPower = 0;
     float _speedPower = 0f;
@@ -44,7 +44,7 @@ public class Player : MonoBehaviour
         _trailRenderer.material = _activePen.GetChild(0).GetComponent<MeshRenderer>().material;
         _flowRenderer.GetComponent<MeshRenderer>().material = _activePen.GetChild(0).GetComponent<MeshRenderer>().material;
 
-        _tempSpeed = _speed;
+        _baseSpeed = _speed;
 
         _nickname = PlayerPrefs.GetString("nickname");
         _diamond = 0;
@@ -64,7 +64,7 @@ public class Player : MonoBehaviour
             _speedPower -= Time.deltaTime;
             _growPower -= Time.deltaTime;
 
-            _speed = _speedPower < 0 ? _tempSpeed : _tempSpeed * 1.25f;
+            _speed = _speedPower < 0 ? _baseSpeed : _baseSpeed * 1.25f;
             _trailRenderer.startWidth = _growPower < 0 ? .1f : .25f;
             transform.GetComponent<BoxCollider>().enabled = _shieldPower < 0 || _death;
             _activePen.GetChild(1).gameObject.SetActive(!transform.GetComponent<BoxCollider>().enabled);
