@@ -18,7 +18,7 @@ public class Player : MonoBehaviour
     private Rigidbody _rigidbody;
     public Transform _activePen;
     private float _xTarget;
-    private float _xTemp;
+    private float _lastMouseX;
     private bool _obstacle;
     public bool _death = false;
     private float _baseSpeed;
@@ -56,9 +56,9 @@ public class Player : MonoBehaviour
         {
             // _xTarget is the horizontal mouse movement since the last frame while the button is
             // held; the press frame resets the reference so the first frame has no jump.
-            _xTemp = Input.GetKeyDown(KeyCode.Mouse0) ? Input.mousePosition.x : _xTemp;
-            _xTarget = Input.GetKey(KeyCode.Mouse0) ? Input.mousePosition.x - _xTemp : 0;
-            _xTemp = Input.mousePosition.x;
+            _lastMouseX = Input.GetKeyDown(KeyCode.Mouse0) ? Input.mousePosition.x : _lastMouseX;
+            _xTarget = Input.GetKey(KeyCode.Mouse0) ? Input.mousePosition.x - _lastMouseX : 0;
+            _lastMouseX = Input.mousePosition.x;
 
             _shieldPower -= Time.deltaTime;
             _speedPower -= Time.deltaTime;
